@@ -1,0 +1,64 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace SimpleAnimation
+{
+    /// <summary>
+    /// Loads the windmill model and draws it at Position scaled by five.
+    /// </summary>
+    class windmill
+    {
+        Model Windmill;
+
+        Vector3 position = new Vector3(0, 0, 0);
+        float rotationSpeed = 0.033333335f;
+
+
+        public Vector3 Position
+        {
+            get { return position;}
+            set { position = value; }
+        }
+
+
+        public void Load(ContentManager content)
+        {
+            Windmill = content.Load<Model>("windmill");
+        }
+
+        public void Draw(Matrix world, Matrix view, Matrix projection, GraphicsDevice g)
+        {
+            Matrix[] transforms = new Matrix[Windmill.Bones.Count];
+            Windmill.CopyAbsoluteBoneTransformsTo(transforms);
+            foreach (ModelMesh mesh in Windmill.Meshes)
+            {
+                for (int x = 0; x < mesh.MeshParts.Count; x++)
+                {
+                    // Replaces every part's effect with a fresh BasicEffect on each draw, so any
+                    // effects loaded with the model are discarded and lighting is reset to
+                    // defaults.
+                    mesh.MeshParts[x].Effect = new BasicEffect(g, new EffectPool());
+                }
+
+                foreach (BasicEffect effect in mesh.Effects)
+                {
+                    // Bone transforms go first so each mesh keeps its place within the model
+                    // before the whole is scaled and moved.
+                    effect.World = transforms[mesh.ParentBone.Index] * World();
+                    effect.View = view;
+                    effect.Projection = projection;
+                    effect.EnableDefaultLighting();
+                }
+                mesh.Draw();
+            }
+        }
+
+        internal Matrix World()
+        {
+            // The world argument to Draw is ignored; placement comes only from this matrix.
+            return Matrix.CreateScale(5f)
+                * Matrix.CreateTranslation(position);
+        }
+    }
+}

@@ -27,7 +27,7 @@ namespace RacingGame
 
         private List<TrackSegment> segments = new List<TrackSegment>();
         private List<Vector3> points = new List<Vector3>();
-        private List<Vector3> inputpoints = new List<Vector3>();
+        internal List<Vector3> inputpoints = new List<Vector3>();
         private TerrainPlane terrain;
 
         public BasicEffect effect
@@ -107,10 +107,7 @@ namespace RacingGame
                 {
                     segment.DrawFull(_effect, graphics);
                 }
-                foreach (TrackSegment segment in segments)
-                {
-                    segment.DrawFence(_fenceeffect, graphics);
-                }
+                DrawFence(graphics);
         }
 
         private void BuildTrack()
@@ -222,7 +219,10 @@ namespace RacingGame
 
         internal void DrawFence(GraphicsDeviceManager graphics)
         {
-            throw new Exception("The method or operation is not implemented.");
+            foreach (TrackSegment segment in segments)
+            {
+                segment.DrawFence(_fenceeffect, graphics);
+            }
         }
     }
 }

@@ -17,34 +17,18 @@ namespace Microsoft.Xna.Framework.Graphics
         None
     }
 
-    public enum VertexElementUsage
-    {
-        Position,
-        Color,
-        Normal,
-        TextureCoordinate
-    }
-
+    /// <summary>
+    /// With nothing rendered, no element's layout is read: the declarations only need to exist.
+    /// </summary>
     public struct VertexElement
     {
-        public short Offset;
-        public VertexElementUsage VertexElementUsage;
-
-        public VertexElement(short offset, VertexElementUsage usage)
-        {
-            Offset = offset;
-            VertexElementUsage = usage;
-        }
     }
 
     public class VertexDeclaration
     {
         public VertexDeclaration(GraphicsDevice graphicsDevice, VertexElement[] elements)
         {
-            Elements = elements;
         }
-
-        public VertexElement[] Elements { get; private set; }
     }
 
     public struct VertexPositionColor
@@ -53,11 +37,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public Color Color;
 
         public const int SizeInBytes = 16;
-        public static readonly VertexElement[] VertexElements =
-        {
-            new VertexElement(0, VertexElementUsage.Position),
-            new VertexElement(12, VertexElementUsage.Color)
-        };
+        public static readonly VertexElement[] VertexElements = new VertexElement[2];
     }
 
     public struct VertexPositionNormalTexture
@@ -67,12 +47,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public Vector2 TextureCoordinate;
 
         public const int SizeInBytes = 32;
-        public static readonly VertexElement[] VertexElements =
-        {
-            new VertexElement(0, VertexElementUsage.Position),
-            new VertexElement(12, VertexElementUsage.Normal),
-            new VertexElement(24, VertexElementUsage.TextureCoordinate)
-        };
+        public static readonly VertexElement[] VertexElements = new VertexElement[3];
     }
 
     /// <summary>

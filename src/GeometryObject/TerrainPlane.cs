@@ -34,6 +34,7 @@ namespace GeometryObject
 
         VertexPositionNormalTexture[] planeVertices;
         VertexBuffer vertexBuffer;
+        VertexDeclaration vertexDeclaration;
 
         public Vector3 Size
         {
@@ -51,7 +52,9 @@ namespace GeometryObject
 
         public void Draw(GraphicsDevice g)
         {
-            g.VertexDeclaration = new VertexDeclaration(g, VertexPositionNormalTexture.VertexElements);
+            if (vertexDeclaration == null)
+                vertexDeclaration = new VertexDeclaration(g, VertexPositionNormalTexture.VertexElements);
+            g.VertexDeclaration = vertexDeclaration;
             _effect.Begin();
             foreach (EffectPass effectPass in _effect.CurrentTechnique.Passes)
             {

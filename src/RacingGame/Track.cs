@@ -169,9 +169,8 @@ namespace RacingGame
         }
 
         /// <summary>
-        /// Picks a segment the point is past the start of but not the next one's start. The
-        /// comparison uses centre distance but stores line distance in dist; if none match, the
-        /// previous choice remains.
+        /// Picks a segment the point is past the start of but not the next one's start, the one
+        /// nearest its centre line where several match; if none match, the previous choice remains.
         /// </summary>
         internal void SetCurrentSegment(Vector3 pos)
         {
@@ -185,7 +184,7 @@ namespace RacingGame
                 TrackSegment next = segments[(i + 1) % segments.Count];
 
                 if (current.PointIn(pos) && !next.PointIn(pos) &&
-                    Vector3.Distance(current.position, pos) < dist)
+                    current.DistFromCenterLine(pos) < dist)
                 {
                     currentSegment = i;
                     dist = current.DistFromCenterLine(pos);

@@ -176,8 +176,9 @@ namespace RacingGame
         /// </summary>
         public void Draw(Effect effect, GraphicsDeviceManager graphics)
         {
-            vertexDeclaration = new VertexDeclaration(graphics.GraphicsDevice,
-                VertexPositionColor.VertexElements);
+            if (vertexDeclaration == null)
+                vertexDeclaration = new VertexDeclaration(graphics.GraphicsDevice,
+                    VertexPositionColor.VertexElements);
 
             graphics.GraphicsDevice.VertexDeclaration = vertexDeclaration;
 
@@ -236,8 +237,9 @@ namespace RacingGame
 
         internal void DrawFull(BasicEffect effect, GraphicsDeviceManager graphics)
         {
-            roadVertexDeclaration = new VertexDeclaration(graphics.GraphicsDevice,
-                VertexPositionNormalTexture.VertexElements);
+            if (roadVertexDeclaration == null)
+                roadVertexDeclaration = new VertexDeclaration(graphics.GraphicsDevice,
+                    VertexPositionNormalTexture.VertexElements);
 
             graphics.GraphicsDevice.VertexDeclaration = roadVertexDeclaration;
 
@@ -270,8 +272,9 @@ namespace RacingGame
 
         internal void DrawFence(Effect effect, GraphicsDeviceManager graphics)
         {
-            fenceVertexDeclaration = new VertexDeclaration(graphics.GraphicsDevice,
-                VertexPositionNormalTexture.VertexElements);
+            if (fenceVertexDeclaration == null)
+                fenceVertexDeclaration = new VertexDeclaration(graphics.GraphicsDevice,
+                    VertexPositionNormalTexture.VertexElements);
 
             graphics.GraphicsDevice.VertexDeclaration = fenceVertexDeclaration;
 

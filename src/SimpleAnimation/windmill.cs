@@ -10,6 +10,7 @@ namespace SimpleAnimation
     class windmill
     {
         Model Windmill;
+        bool effectsReplaced;
 
         Vector3 position = new Vector3(0, 0, 0);
         float rotationSpeed = 0.033333335f;
@@ -25,6 +26,7 @@ namespace SimpleAnimation
         public void Load(ContentManager content)
         {
             Windmill = content.Load<Model>("windmill");
+            effectsReplaced = false;
         }
 
         public void Draw(Matrix world, Matrix view, Matrix projection, GraphicsDevice g)
@@ -33,11 +35,11 @@ namespace SimpleAnimation
             Windmill.CopyAbsoluteBoneTransformsTo(transforms);
             foreach (ModelMesh mesh in Windmill.Meshes)
             {
-                for (int x = 0; x < mesh.MeshParts.Count; x++)
+                for (int x = 0; x < mesh.MeshParts.Count && !effectsReplaced; x++)
                 {
-                    // Replaces every part's effect with a fresh BasicEffect on each draw, so any
-                    // effects loaded with the model are discarded and lighting is reset to
-                    // defaults.
+                    // Replaces every part's effect with a fresh BasicEffect on the first draw after
+                    // Load, so any effects loaded with the model are discarded and lighting starts
+                    // from defaults; later draws reuse them.
                     mesh.MeshParts[x].Effect = new BasicEffect(g, new EffectPool());
                 }
 
@@ -52,6 +54,7 @@ namespace SimpleAnimation
                 }
                 mesh.Draw();
             }
+            effectsReplaced = true;
         }
 
         internal Matrix World()

@@ -136,7 +136,7 @@ namespace Microsoft.Xna.Framework.Graphics
             foreach (ModelMeshPart part in MeshParts)
             {
                 GraphicsDevice g = part.Effect.GraphicsDevice;
-                g.VertexDeclaration = new VertexDeclaration(g, VertexPositionNormalTexture.VertexElements);
+                g.VertexDeclaration = part.VertexDeclaration;
                 part.Effect.Begin();
                 foreach (EffectPass pass in part.Effect.CurrentTechnique.Passes)
                 {
@@ -152,6 +152,7 @@ namespace Microsoft.Xna.Framework.Graphics
     public class ModelMeshPart
     {
         internal VertexPositionNormalTexture[] Vertices;
+        internal VertexDeclaration VertexDeclaration = new VertexDeclaration(null, VertexPositionNormalTexture.VertexElements);
 
         internal ModelMeshPart(VertexPositionNormalTexture[] vertices)
         {

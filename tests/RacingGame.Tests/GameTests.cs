@@ -29,6 +29,8 @@ namespace RacingGame
             BasicEffect effect = (BasicEffect)graphics.GraphicsDevice.LastEffect;
             Assert.Equal(new Vector3(15, 20, 30), Vector3.Transform(new Vector3(1, 0, 0), effect.World));
             Assert.Equal(view, effect.View);
+            mill.Draw(Matrix.Identity, view, Matrix.Identity, graphics.GraphicsDevice);
+            Assert.Same(effect, graphics.GraphicsDevice.LastEffect);
         }
 
         [Fact]

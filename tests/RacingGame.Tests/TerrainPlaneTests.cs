@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using GeometryObject;
 using Xunit;
 
@@ -13,8 +14,11 @@ namespace RacingGame
             TerrainPlane terrain = Scene.Terrain(graphics.GraphicsDevice, 4, (i, j) => 10 * i + j);
 
             terrain.Draw(graphics.GraphicsDevice);
+            VertexDeclaration declaration = graphics.GraphicsDevice.VertexDeclaration;
+            terrain.Draw(graphics.GraphicsDevice);
 
-            Assert.Equal(3 * 3 * 2, graphics.GraphicsDevice.PrimitiveCount);
+            Assert.Same(declaration, graphics.GraphicsDevice.VertexDeclaration);
+            Assert.Equal(2 * 3 * 3 * 2, graphics.GraphicsDevice.PrimitiveCount);
             Assert.Equal(new Vector3(40, 0, 40), terrain.Size);
             // Vertex (i, j) stands at x = 10 * (i - 1.5), z = 10 * (j - 1.5); (1, 2) and its cell.
             Assert.Equal((12 + 22 + 13 + 23) / 4.0f, terrain.GetHeight(new Vector3(-4, 0, 6)));

@@ -66,6 +66,17 @@ namespace RacingGame
 
             Assert.Equal(3 * segments.Count, graphics.GraphicsDevice.DrawCount);
             Assert.Equal(6 * segments.Count, graphics.GraphicsDevice.PrimitiveCount);
+
+            // Each draw of a segment sets the declaration it made on its first.
+            TrackSegment segment = segments[0];
+            foreach (Action draw in new Action[] { () => segment.Draw(track.effect, graphics),
+                () => segment.DrawFull(track.effect, graphics), () => segment.DrawFence(track.Fenceeffect, graphics) })
+            {
+                draw();
+                VertexDeclaration declaration = graphics.GraphicsDevice.VertexDeclaration;
+                draw();
+                Assert.Same(declaration, graphics.GraphicsDevice.VertexDeclaration);
+            }
         }
 
         [Fact]

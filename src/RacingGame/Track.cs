@@ -174,7 +174,6 @@ namespace RacingGame
         /// </summary>
         internal void SetCurrentSegment(Vector3 pos)
         {
-            int count = segments.Count;
             float dist = float.MaxValue;
 
 

@@ -158,8 +158,8 @@ namespace GeometryObject
             return new VertexPositionNormalTexture()
             {
                 Normal = normals[i, j],
-                Position = new Vector3(world_x * (i-world_half_x), ((height[i, j])), world_z * (j-world_half_x)),
-                TextureCoordinate = new Vector2((float)j / (float)size, (float)i / (float)size)
+                Position = new Vector3(world_x * (i-world_half_x), height[i, j], world_z * (j-world_half_x)),
+                TextureCoordinate = new Vector2((float)j / size, (float)i / size)
             };
         }
 

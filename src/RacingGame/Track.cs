@@ -95,7 +95,7 @@ namespace RacingGame
 
                 for (int j = 0; j < segments; ++j)
                 {
-                    Vector3 v = Vector3.CatmullRom(before, start, end, after, (float)j / (float)segments);
+                    Vector3 v = Vector3.CatmullRom(before, start, end, after, (float)j / segments);
                     points.Add(v);
                 }
             }

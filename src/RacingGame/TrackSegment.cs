@@ -196,7 +196,7 @@ namespace RacingGame
         internal bool PointIn(Vector3 point)
         {
             // True when the point is at or past this segment's start plane along forward.
-            return back.DotCoordinate(point) >= 0 ? true : false;
+            return back.DotCoordinate(point) >= 0;
         }
 
         /// <summary>

@@ -135,7 +135,7 @@ namespace RacingGame
                     forward.Normalize();
                     left.Normalize();
                     banking = 10.0f * MathHelper.PiOver2 * Vector3.Dot(forward, left);
-                    banking = MathHelper.Clamp(banking, -0.25f * (float)Math.PI, 0.25f * (float)Math.PI);
+                    banking = MathHelper.Clamp(banking, -MathHelper.PiOver4, MathHelper.PiOver4);
 
                     banking_min = MathHelper.Min(banking_min, banking);
                     banking_max = MathHelper.Max(banking_max, banking);

@@ -13,7 +13,7 @@ namespace SimpleAnimation
         bool effectsReplaced;
 
         Vector3 position = new Vector3(0, 0, 0);
-        float rotationSpeed = 0.033333335f;
+        float rotationSpeed = 1.0f / 30.0f;
 
 
         public Vector3 Position

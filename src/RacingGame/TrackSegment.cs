@@ -256,14 +256,14 @@ namespace RacingGame
 
         /// <summary>
         /// Returns the vector from pos to its projection on the centre line, pointing back towards
-        /// the centre. The cosine and length steps reduce to Dot(v, unit)/|unit|² times unit.
+        /// the centre. The cosine and length steps reduce to Dot(offset, unit)/|unit|² times unit.
         /// </summary>
         internal Vector3 GetVectorFromCenterLine(Vector3 pos)
         {
-            Vector3 normal = pos - this.position;
+            Vector3 offset = pos - this.position;
             Vector3 unit = forward;
-            float cosine = (Vector3.Dot(normal, unit)) / (normal.Length() * unit.Length());
-            float dist = normal.Length() * cosine;
+            float cosine = (Vector3.Dot(offset, unit)) / (offset.Length() * unit.Length());
+            float dist = offset.Length() * cosine;
             float proportion = dist / unit.Length();
             unit = unit * proportion;
             Vector3 p = this.position + unit;
